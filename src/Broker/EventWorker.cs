@@ -1,0 +1,154 @@
+using RabbitMQ.Client;
+using RabbitMQ.Client.Events;
+using SharedKernel.Common.Extenstions;
+using System.Text.Json;
+using SharedKernel.Broker.Settings;
+using Microsoft.Extensions.Options;
+using System.Text;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Hosting;
+using System.Reflection;
+using Microsoft.Extensions.DependencyInjection;
+using SharedKernel.Broker.Services;
+using SharedKernel.Broker.Interfaces;
+using SharedKernel.Broker.Models;
+using RabbitMQ.Client.Exceptions;
+
+namespace SharedKernel.Broker
+{
+    /// <summary>
+    /// A hosted consumer that binds one queue for every key registered in EventServices and
+    /// dispatches each message to its handler by reflection.
+    /// </summary>
+    public class EventWorker : BackgroundService
+    {
+        private readonly IServiceProvider _provider;
+        private static ConnectionFactory _factory = null!;
+        private static IConnection _connection = null!;
+
+        private static DefaultBasicConsumer _consumer = null!;
+
+        private IModel _channel;
+        private readonly EventBusSetting _eventBusSetting;
+        private readonly ILogger<EventWorker> _logger;
+        public EventWorker(IServiceProvider provider, IOptions<EventBusSetting> eventBusSetting, ILogger<EventWorker> logger)
+
+        {
+            _provider = provider;
+            _eventBusSetting = eventBusSetting.Value;
+            // Connects inside the constructor, so a broker that cannot be reached fails host
+            // startup.
+            InitRabbitMQ();
+            _logger = logger;
+        }
+
+        private string GetQueueName()
+        {
+            return _eventBusSetting.QueueName;
+        }
+
+        void InitRabbitMQ()
+        {
+            _factory = new ConnectionFactory()
+            {
+                HostName = _eventBusSetting.Host,
+                UserName = _eventBusSetting.User,
+                Password = _eventBusSetting.Pass
+            };
+
+            _connection = _factory.CreateConnection();
+            _channel = _connection.CreateModel();
+
+            var EventInitilizer = EventServices.Events;
+            string QueueName = GetQueueName();
+            // Every event shares one durable queue and one exchange; only the bindings differ per
+            // event. When no events are registered, nothing is declared.
+            foreach (var e in EventInitilizer)
+            {
+                _channel.ExchangeDeclare(exchange: _eventBusSetting.Exchange, type: ExchangeType.Direct);
+
+                _channel.QueueDeclare(queue: QueueName, durable: true, exclusive: false, autoDelete: false, arguments: null);
+
+                _channel.QueueBind(queue: QueueName, exchange: _eventBusSetting.Exchange, routingKey: e.GetRoutingKey());
+            }
+
+            _connection.ConnectionShutdown += RabbitMQ_ConnectionShutdown;
+
+        }
+
+        void OnConsumerConsumerCancelled(object? sender, ConsumerEventArgs e) { }
+        void OnConsumerUnregistered(object? sender, ConsumerEventArgs e) { }
+        void OnConsumerRegistered(object? sender, ConsumerEventArgs e) { }
+        void OnConsumerShutdown(object? sender, ShutdownEventArgs e) { }
+        void RabbitMQ_ConnectionShutdown(object? sender, ShutdownEventArgs e) { }
+
+        protected override Task ExecuteAsync(CancellationToken stoppingToken)
+        {
+            stoppingToken.ThrowIfCancellationRequested();
+            _consumer = new DefaultBasicConsumer(_channel);
+
+            var consumer = new EventingBasicConsumer(_channel);
+            List<EventInitilizer> EventInitilizers = EventServices.Events;
+            consumer.Received += (model, eventArgs) =>
+            {
+                var body = eventArgs.Body;
+                var message = Encoding.UTF8.GetString(body.ToArray());
+                // Messages with no matching routing key are dropped silently. With autoAck,
+                // nothing is redelivered.
+                var e = EventInitilizers.Where(a => a.GetRoutingKey() == eventArgs.RoutingKey).FirstOrDefault();
+                if (e == null)
+                {
+                    return;
+                }
+
+                // Picks the first public method named ExecuteAsync. Its only parameter must accept
+                // the message as a string.
+                MethodInfo methodExecuteAsync = e.Handler.GetMethods().Where(a => a.Name == "ExecuteAsync").FirstOrDefault();
+                if (methodExecuteAsync == null)
+                {
+                    return;
+                }
+                object handlerInstance;
+                try
+                {
+                    // The scope is never disposed, so scoped and disposable services resolved for
+                    // the handler remain alive.
+                    handlerInstance = _provider.CreateScope().ServiceProvider.GetService(e.Handler);
+                }
+                catch (Exception ex)
+                {
+                    _logger.LogError(ex.ToString());
+                    throw;
+                }
+                if (handlerInstance == null)
+                {
+                    return;
+                }
+                // The Task returned by the handler is not awaited, so its exceptions go unobserved
+                // and handlers can overlap.
+                methodExecuteAsync.Invoke(handlerInstance, new[] { message });
+            };
+
+            consumer.Shutdown += OnConsumerShutdown;
+            consumer.Registered += OnConsumerRegistered;
+            consumer.Unregistered += OnConsumerUnregistered;
+            consumer.ConsumerCancelled += OnConsumerConsumerCancelled;
+            string QueueName = GetQueueName();
+            // Uses autoAck true, so the broker counts a message as delivered before the handler
+            // runs.
+            _channel.BasicConsume(QueueName, true, consumer);
+
+            // Returns at once; delivery continues on the client's own threads until Dispose.
+            return Task.CompletedTask;
+        }
+
+        public override void Dispose()
+        {
+            _channel.Close();
+            _connection.Close();
+            base.Dispose();
+        }
+    }
+
+    
+}

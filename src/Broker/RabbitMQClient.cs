@@ -1,0 +1,73 @@
+using RabbitMQ.Client;
+using RabbitMQ.Client.Events;
+using System.Text.Json;
+using SharedKernel.Broker.Settings;
+using Microsoft.Extensions.Options;
+using System.Text;
+
+namespace SharedKernel.Broker
+{
+    /// <summary>
+    /// The connection, channel and settings are static and shared by all instances. Each
+    /// constructor call opens a new connection that overwrites the previous one.
+    /// </summary>
+    public class RabbitMQClient
+    {
+        private static ConnectionFactory _factory = null!;
+        private static IConnection _connection = null!;
+        private static IModel _model = null!;
+        private static EventBusSetting _eventBusSetting = null!;
+
+        public RabbitMQClient(EventBusSetting eventBusSetting)
+        {            
+            _eventBusSetting = eventBusSetting;
+            CreateConnection();
+        }        
+
+        static void CreateConnection()
+        {
+            _factory = new ConnectionFactory()
+            {
+                HostName = _eventBusSetting.Host,
+                UserName = _eventBusSetting.User,
+                Password = _eventBusSetting.Pass
+            };
+
+            _connection = _factory.CreateConnection();
+            _model = _connection.CreateModel();
+            // Declares the exchange on every construction. A type that differs from the existing
+            // declaration makes the channel fail.
+            _model.ExchangeDeclare(exchange: _eventBusSetting.Exchange, type: ExchangeType.Direct);
+        }
+
+        public void Send(object tmodel)
+        {
+            // Routes by the runtime type's exact-case name.
+            Type t = tmodel.GetType();
+            var message = JsonSerializer.SerializeToUtf8Bytes(tmodel);
+            _model.BasicPublish(exchange: _eventBusSetting.Exchange, routingKey: t.Name,
+                mandatory: false, basicProperties: null, body: message);            
+        }
+
+        public void Send(string routingKey, object tmodel)        
+        {            
+            var message = JsonSerializer.SerializeToUtf8Bytes(tmodel);
+            _model.BasicPublish(exchange: _eventBusSetting.Exchange, routingKey: routingKey,
+                mandatory: false, basicProperties: null, body: message);
+        }
+
+        public void SendString (string routingKey, string message)
+        {
+            // The text is sent as UTF-8 without JSON encoding.
+            var body = new ReadOnlyMemory<byte>(Encoding.UTF8.GetBytes(message));
+            _model.BasicPublish(exchange: _eventBusSetting.Exchange, routingKey: routingKey, mandatory: false, basicProperties: null, body: body);
+        }
+
+        public void Close()
+        {
+            _connection.Close();
+        }
+            
+
+    }
+}

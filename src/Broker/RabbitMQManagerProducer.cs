@@ -1,0 +1,43 @@
+using Microsoft.Extensions.Options;
+using SharedKernel.Broker.Interfaces;
+using SharedKernel.Broker.Settings;
+
+namespace SharedKernel.Broker
+{
+    public class RabbitMQManagerProducer : IMessageManagerProducer
+    {
+        private readonly BrokerSetting _eventBusSetting;
+
+        public RabbitMQManagerProducer(IOptions<BrokerSetting> eventBusSetting)
+        {
+            _eventBusSetting = eventBusSetting.Value;
+        }
+
+        /// <summary>
+        /// Opens and closes a broker connection for every message. Because the client's connection
+        /// is static, calls running at the same time can close each other's connection.
+        /// </summary>
+        public void Publish<T>(T message)
+        {
+            // Uses BrokerSetting, not EventBusSetting, so messages go to the exchange named there.
+            EventManagerRabbitMQClient client = new EventManagerRabbitMQClient(_eventBusSetting);                
+            client.Send(message);
+            client.Close();
+                
+        }
+
+        public void Publish<T>(string routingKey, T message)
+        {
+            EventManagerRabbitMQClient client = new EventManagerRabbitMQClient(_eventBusSetting);
+            client.Send(routingKey, message);
+            client.Close();
+        }
+
+        public void PublishString(string routingKey, string message)
+        {
+            EventManagerRabbitMQClient client = new EventManagerRabbitMQClient(_eventBusSetting);
+            client.SendString(routingKey, message);
+            client.Close();
+        }
+    }
+}

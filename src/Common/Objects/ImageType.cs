@@ -1,0 +1,13 @@
+using System.ComponentModel.DataAnnotations;
+
+namespace SharedKernel.Common.Objects
+{
+    public enum ImageType
+    {
+        Default,
+        [Display(Name = "مدیریت فایل")]
+        FileManager,
+        [Display(Name = "رایانه")]
+        FromPc
+    }
+}

@@ -1,0 +1,6 @@
+namespace SharedKernel.Data.Interfaces;
+
+public interface IRepositoryAudit
+{
+    public void AuditLog();
+}

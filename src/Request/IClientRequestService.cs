@@ -1,0 +1,11 @@
+using Microsoft.AspNetCore.Http;
+using SharedKernel.Common.Enums;
+
+namespace SharedKernel.Request
+{
+    public interface IClientRequestService
+    {
+        ClientRequestDto Get();
+
+    }
+}
