@@ -389,7 +389,7 @@ public class ActivityManagerService : IActivityManagerService
             {
                 UserId = x.Key.UserId,
                 EntityId = x.Key.EntityId,
-                Time = x.Sum(a => a.DiffTime),
+                Time = x.Sum(a => a.DiffTime) ?? 0,
                 VideoLen = x.Max(a => a.TotalLength),
                 EntityType = x.Key.EntityType
             })

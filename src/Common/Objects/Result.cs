@@ -5,12 +5,30 @@ public class Result
 {
     public string Message { get; set; }
     public bool Success { get; set; }
+
+    public static Result Ok()
+    {
+        return new Result { Success = true };
+    }
+
+    public static Result<T> Ok<T>(T data)
+    {
+        return new Result<T> { Success = true, Data = data };
+    }
+
+    public static Result Fail(string message)
+    {
+        return new Result { Message = message };
+    }
+
+    public static Result<T> Fail<T>(string message)
+    {
+        return new Result<T> { Message = message };
+    }
 }
-public class Result<T>
+public class Result<T> : Result
 {
     public T Data { get; set; }
-    public string Message { get; set; }
-    public bool Success { get; set; }
 }
 
 /// <summary>

@@ -13,10 +13,10 @@ using System.Net.Http.Json;
 using System.Threading;
 using System.Threading.Tasks;
 using Microsoft.Extensions.Hosting;
-using SharedKernel.Common.Exceptions;
 using SharedKernel.Common.Extenstions;
 using SharedKernel.Common.Interfaces;
 using SharedKernel.Common.Objects;
+using SharedKernel.Common.Utilities;
 using HttpClient = System.Net.Http.HttpClient;
 
 namespace SharedKernel.Common.Services;

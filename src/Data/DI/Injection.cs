@@ -1,4 +1,3 @@
-using SharedKernel.Data.Data;
 using SharedKernel.Data.Interfaces;
 using SharedKernel.Data.Services;
 using Microsoft.Extensions.DependencyInjection;

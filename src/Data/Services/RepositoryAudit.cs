@@ -83,7 +83,7 @@ public class RepositoryAudit : IRepositoryAudit
         string userId = null;
         if (result.Success)
         {
-            userId = result.Value;
+            userId = result.Data;
         }
 
         return userId;

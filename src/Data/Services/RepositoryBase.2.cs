@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using Microsoft.EntityFrameworkCore;
 using SharedKernel.Common.Objects;
-using SharedKernel.Data.Data;
 using SharedKernel.Data.Models;
 using SharedKernel.Common.Extenstions;
 using System.Threading;

@@ -1,0 +1,9 @@
+namespace SharedKernel.Token.Models
+{
+    /// <summary>
+    /// Input of ITokenManagerService.RequestRefreshToken.
+    /// </summary>
+    public class RequestRefreshToken
+    {
+    }
+}
