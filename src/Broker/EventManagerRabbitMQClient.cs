@@ -14,16 +14,14 @@ using SharedKernel.Broker.Models;
 namespace SharedKernel.Broker
 {
     /// <summary>
-    /// The connection, channel and settings are static, so every instance shares them. Creating a
-    /// new instance replaces the shared connection, and Close closes whatever connection was opened
-    /// last.
+    /// Each instance opens its own connection and channel, and Close closes that connection.
     /// </summary>
     public class EventManagerRabbitMQClient
     {
-        private static ConnectionFactory _factory = null!;
-        private static IConnection _connection = null!;
-        private static IModel _model = null!;
-        private static BrokerSetting _brokerSetting = null!;
+        private ConnectionFactory _factory = null!;
+        private IConnection _connection = null!;
+        private IModel _model = null!;
+        private BrokerSetting _brokerSetting = null!;
 
         public EventManagerRabbitMQClient(BrokerSetting brokerSetting)
         {
@@ -31,7 +29,7 @@ namespace SharedKernel.Broker
             CreateConnection();
         }
 
-        static void CreateConnection()
+        void CreateConnection()
         {
             _factory = new ConnectionFactory()
             {

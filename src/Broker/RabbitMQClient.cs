@@ -8,15 +8,15 @@ using System.Text;
 namespace SharedKernel.Broker
 {
     /// <summary>
-    /// The connection, channel and settings are static and shared by all instances. Each
-    /// constructor call opens a new connection that overwrites the previous one.
+    /// Each instance opens its own connection and channel, so calls running at the same time do
+    /// not close each other's connection.
     /// </summary>
     public class RabbitMQClient
     {
-        private static ConnectionFactory _factory = null!;
-        private static IConnection _connection = null!;
-        private static IModel _model = null!;
-        private static EventBusSetting _eventBusSetting = null!;
+        private ConnectionFactory _factory = null!;
+        private IConnection _connection = null!;
+        private IModel _model = null!;
+        private EventBusSetting _eventBusSetting = null!;
 
         public RabbitMQClient(EventBusSetting eventBusSetting)
         {            
@@ -24,7 +24,7 @@ namespace SharedKernel.Broker
             CreateConnection();
         }        
 
-        static void CreateConnection()
+        void CreateConnection()
         {
             _factory = new ConnectionFactory()
             {

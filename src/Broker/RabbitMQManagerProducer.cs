@@ -14,8 +14,7 @@ namespace SharedKernel.Broker
         }
 
         /// <summary>
-        /// Opens and closes a broker connection for every message. Because the client's connection
-        /// is static, calls running at the same time can close each other's connection.
+        /// Opens and closes a broker connection for every message.
         /// </summary>
         public void Publish<T>(T message)
         {

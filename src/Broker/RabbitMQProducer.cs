@@ -14,8 +14,7 @@ namespace SharedKernel.Broker
         }
 
         /// <summary>
-        /// Opens and closes a connection for every publish. Calls running at the same time share
-        /// the static connection.
+        /// Opens and closes a connection for every publish.
         /// </summary>
         public void Publish<T>(T message)        
         {

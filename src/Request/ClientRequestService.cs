@@ -28,7 +28,7 @@ namespace SharedKernel.Request
                 IpAddress = httpContext.Connection.RemoteIpAddress,
                 UserAgent = request.Headers.UserAgent.ToString(),
                 UrlReferrer = request.Headers.Referer.ToString(),
-                ApiVersion = httpContext.Features.Get<IApiVersioningFeature>()?.RequestedApiVersion?.ToString(),
+                ApiVersion = httpContext.Features.Get<IApiVersioningFeature>()?.RequestedApiVersion?.ToString() ?? "",
                 Host = request.Host.ToString(),
                 Scheme = request.Scheme,
                 ClientVersion = request.Headers["ClientVersion"].ToString(),

@@ -8,12 +8,20 @@ namespace SharedKernel.Broker.Services
 {
     public class EventManagerHandler : IHandler
     {
+        private readonly IEventManagerService _eventManagerService;
+
+        public EventManagerHandler(IEventManagerService eventManagerService)
+        {
+            _eventManagerService = eventManagerService;
+        }
+
         /// <summary>
-        /// Deserializes the acknowledgement but does not use the result.
+        /// Records AcknowledgeReceived on the stored event the acknowledgement names.
         /// </summary>
         public async Task ExecuteAsync(string message)
         {
             var response = message.Deserialize<EventAcknowledgeDto>();
+            await _eventManagerService.AcknowledgeRecievedAsync(response.GetId());
         }
     }
 }

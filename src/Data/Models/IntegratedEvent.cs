@@ -13,8 +13,8 @@ namespace SharedKernel.Data.Models
         {
             IntegratedEventLogs = new List<IntegratedEventLog>();
         }
-        public string Message { get; set; }
-        public string RoutingKey { get; set; }
+        public string? Message { get; set; }
+        public string? RoutingKey { get; set; }
 
         public ICollection<IntegratedEventLog> IntegratedEventLogs { get; set; }
     }
