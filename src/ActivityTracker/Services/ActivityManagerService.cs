@@ -82,6 +82,7 @@ public class ActivityManagerService : IActivityManagerService
                 UserId = dto.UserId,
                 ActivityType = activityType,
                 EntityId = dto.EntityId,
+                EntityType = dto.EntityType,
                 Time = dto.Time,
                 TotalLength = dto.TotalLength
             };
@@ -378,7 +379,7 @@ public class ActivityManagerService : IActivityManagerService
         // Grouping happens in memory after ToListAsync, so every play row in the window is loaded
         // before aggregation.
         return activities
-            .Where(x => x.DiffTime < 15) 
+            .Where(x => x.DiffTime >= 15) 
             .GroupBy(a => new
             {
                 a.UserId,
