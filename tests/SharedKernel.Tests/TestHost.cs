@@ -52,9 +52,9 @@ public static class TestHost
 {
     public const string SecretKey = "shared-kernel-tests-secret-key-of-32-bytes-or-more";
 
-    public static HostApplicationBuilder Builder(string database, Dictionary<string, string> settings = null)
+    public static HostApplicationBuilder Builder(string database, Dictionary<string, string> settings = null, string environment = "Production")
     {
-        var builder = Host.CreateApplicationBuilder(new HostApplicationBuilderSettings { EnvironmentName = "Production" });
+        var builder = Host.CreateApplicationBuilder(new HostApplicationBuilderSettings { EnvironmentName = environment });
         builder.Logging.ClearProviders();
         builder.Configuration.AddInMemoryCollection(new Dictionary<string, string>
         {
