@@ -169,6 +169,18 @@ public class ApiTests(ApiHost host) : IClassFixture<ApiHost>
     }
 
     [Fact]
+    public void TokensThatDoNotValidateAreRefused()
+    {
+        var tokenService = host.App.Services.CreateScope().ServiceProvider.GetRequiredService<ITokenService>();
+        var token = tokenService.Generate("user-8");
+
+        var otherSecret = tokenService.ProcessValidate(token, "another-secret-key-of-32-bytes-or-more");
+        Assert.Equal((OutputStatus.Unauthorized, ErrorMessages.IDENTITY_INVALID_TOKEN), (otherSecret.Status, otherSecret.Message));
+        Assert.False(tokenService.Validate(token + "x").Success);
+        Assert.Equal("user-8", tokenService.GetUserIdIfAuthorize(token).Data);
+    }
+
+    [Fact]
     public async Task SwaggerDocumentHasTheVersionTheBearerSchemeAndEnumNames()
     {
         var document = await _client.GetStringAsync("swagger/v1/swagger.json");

@@ -138,6 +138,17 @@ public class BrokerTests
     }
 
     [Fact]
+    public async Task AcknowledgementForAnUnknownIdIsStillRecorded()
+    {
+        using var host = TestHost.Build(BrokerHost.Builder("sharedkernel_broker_unknown", BrokerHost.SenderQueue));
+
+        await Get<IEventManagerService>(host).AcknowledgeRecievedAsync("unknown-id");
+
+        var recorded = Assert.Single(await EventsAsync(host));
+        Assert.Equal(("unknown-id", IntegratedEventLogType.AcknowledgeReceived), (recorded.Id, Assert.Single(recorded.IntegratedEventLogs).IntegratedEventLogType));
+    }
+
+    [Fact]
     public async Task StatisticsPostsTheCountsToTheWebhookAndNothingWhenTurnedOff()
     {
         using var listener = new HttpListener();
