@@ -1,4 +1,5 @@
 using System.ComponentModel.DataAnnotations;
+using System.Globalization;
 using System.Net;
 using System.Net.Http.Headers;
 using Asp.Versioning;
@@ -120,7 +121,9 @@ public class ApiTests(ApiHost host) : IClassFixture<ApiHost>
         {
             var response = await _client.GetAsync("api/v1/outputs/status?status=" + status);
             Assert.Equal(code, response.StatusCode);
-            Assert.True(response.Headers.Contains("servertime"));
+            var serverTime = DateTime.ParseExact(response.Headers.GetValues("servertime").Single(), "yyyy-MM-ddTH:m:s", CultureInfo.InvariantCulture);
+            var tehranNow = TimeZoneInfo.ConvertTimeFromUtc(DateTime.UtcNow, TimeZoneInfo.FindSystemTimeZoneById("Asia/Tehran"));
+            Assert.True(Math.Abs((tehranNow - serverTime).TotalMinutes) < 2);
         }
     }
 
