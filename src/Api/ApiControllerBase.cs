@@ -38,6 +38,7 @@ public class ApiControllerBase : Controller
         return false;
     }
 
+    [NonAction]
     [ApiExplorerSettings(IgnoreApi = true)]
     public virtual JsonOutputApi ProcessOutput(object data)
     {

@@ -36,6 +36,7 @@ public class RalnotiaApiControllerBase : Controller
         return false;
     }
 
+    [NonAction]
     [ApiExplorerSettings(IgnoreApi = true)]
     public virtual JsonResultApi ProcessResult(object data)
     {

@@ -53,7 +53,7 @@ public class RequiredIfMultiAttribute : ValidationAttribute, IClientModelValidat
     public void AddValidation(Microsoft.AspNetCore.Mvc.ModelBinding.Validation.ClientModelValidationContext context)
     {
         var errormessage = String.Format(CultureInfo.CurrentCulture, FormatErrorMessage(context.ModelMetadata.GetDisplayName()), DependentProperty);
-        context.Attributes.Add("data-val", "true");
+        context.Attributes.TryAdd("data-val", "true");
         context.Attributes.Add("data-val-requiredIfMulti", errormessage);
         context.Attributes.Add("data-val-requiredIfMulti-otherPropertyName", DependentProperty);
         // The values reach the client as a JSON array, e.g. [1,2].

@@ -62,13 +62,13 @@ namespace SharedKernel.Broker
             var EventInitilizer = EventServices.Events;
             string QueueName = GetQueueName();
             // Every event shares one durable queue and one exchange; only the bindings differ per
-            // event. When no events are registered, nothing is declared.
+            // event. The queue is declared even with no events, so BasicConsume finds it.
+            _channel.ExchangeDeclare(exchange: _eventBusSetting.Exchange, type: ExchangeType.Direct);
+
+            _channel.QueueDeclare(queue: QueueName, durable: true, exclusive: false, autoDelete: false, arguments: null);
+
             foreach (var e in EventInitilizer)
             {
-                _channel.ExchangeDeclare(exchange: _eventBusSetting.Exchange, type: ExchangeType.Direct);
-
-                _channel.QueueDeclare(queue: QueueName, durable: true, exclusive: false, autoDelete: false, arguments: null);
-
                 _channel.QueueBind(queue: QueueName, exchange: _eventBusSetting.Exchange, routingKey: e.GetRoutingKey());
             }
 
@@ -109,11 +109,12 @@ namespace SharedKernel.Broker
                     return;
                 }
                 object handlerInstance;
+                // The scope, and the scoped and disposable services resolved for the handler, are
+                // disposed once the handler has finished.
+                using var scope = _provider.CreateScope();
                 try
                 {
-                    // The scope is never disposed, so scoped and disposable services resolved for
-                    // the handler remain alive.
-                    handlerInstance = _provider.CreateScope().ServiceProvider.GetService(e.Handler);
+                    handlerInstance = scope.ServiceProvider.GetService(e.Handler);
                 }
                 catch (Exception ex)
                 {
@@ -124,9 +125,16 @@ namespace SharedKernel.Broker
                 {
                     return;
                 }
-                // The Task returned by the handler is not awaited, so its exceptions go unobserved
-                // and handlers can overlap.
-                methodExecuteAsync.Invoke(handlerInstance, new[] { message });
+                // The handler's Task is waited for, so messages are handled one at a time and a
+                // failure is logged.
+                try
+                {
+                    ((Task)methodExecuteAsync.Invoke(handlerInstance, new[] { message })).GetAwaiter().GetResult();
+                }
+                catch (Exception ex)
+                {
+                    _logger.LogError(ex.ToString());
+                }
             };
 
             consumer.Shutdown += OnConsumerShutdown;

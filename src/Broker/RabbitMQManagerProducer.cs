@@ -20,23 +20,41 @@ namespace SharedKernel.Broker
         {
             // Uses BrokerSetting, not EventBusSetting, so messages go to the exchange named there.
             EventManagerRabbitMQClient client = new EventManagerRabbitMQClient(_eventBusSetting);                
-            client.Send(message);
-            client.Close();
+            try
+            {
+                client.Send(message);
+            }
+            finally
+            {
+                client.Close();
+            }
                 
         }
 
         public void Publish<T>(string routingKey, T message)
         {
             EventManagerRabbitMQClient client = new EventManagerRabbitMQClient(_eventBusSetting);
-            client.Send(routingKey, message);
-            client.Close();
+            try
+            {
+                client.Send(routingKey, message);
+            }
+            finally
+            {
+                client.Close();
+            }
         }
 
         public void PublishString(string routingKey, string message)
         {
             EventManagerRabbitMQClient client = new EventManagerRabbitMQClient(_eventBusSetting);
-            client.SendString(routingKey, message);
-            client.Close();
+            try
+            {
+                client.SendString(routingKey, message);
+            }
+            finally
+            {
+                client.Close();
+            }
         }
     }
 }

@@ -19,23 +19,41 @@ namespace SharedKernel.Broker
         public void Publish<T>(T message)        
         {
             RabbitMQClient client = new RabbitMQClient(_eventBusSetting);                
-            client.Send(message);
-            client.Close();
+            try
+            {
+                client.Send(message);
+            }
+            finally
+            {
+                client.Close();
+            }
                 
         }
 
         public void Publish<T>(string routingKey, T message)
         {
             RabbitMQClient client = new RabbitMQClient(_eventBusSetting);
-            client.Send(routingKey, message);
-            client.Close();
+            try
+            {
+                client.Send(routingKey, message);
+            }
+            finally
+            {
+                client.Close();
+            }
         }
 
         public void PublishString(string routingKey, string message)
         {
             RabbitMQClient client = new RabbitMQClient(_eventBusSetting);
-            client.SendString(routingKey, message);
-            client.Close();
+            try
+            {
+                client.SendString(routingKey, message);
+            }
+            finally
+            {
+                client.Close();
+            }
         }
     }
 }

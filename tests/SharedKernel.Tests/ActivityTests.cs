@@ -2,12 +2,14 @@ using System.Collections.Concurrent;
 using System.Net;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Hosting;
+using SharedKernel.ActivityTracker.Broker.BackgroudServices;
 using SharedKernel.ActivityTracker.Core.Enums;
 using SharedKernel.ActivityTracker.Core.Models;
 using SharedKernel.ActivityTracker.Dtos.Handler;
 using SharedKernel.ActivityTracker.Dtos.Inputs;
 using SharedKernel.ActivityTracker.Interface;
 using SharedKernel.Broker;
+using SharedKernel.Broker.BackgroudServices;
 using SharedKernel.Broker.Interfaces;
 using SharedKernel.Common.Enums;
 using SharedKernel.Common.Extenstions;
@@ -176,5 +178,28 @@ public class ActivityTests : IDisposable
     {
         _scope.Dispose();
         _host.Dispose();
+    }
+}
+
+public class TimedServicesTests
+{
+    [Fact]
+    public async Task TimedServicesGoOnAfterAFailedRun()
+    {
+        // The database is never created, so each run fails as it would in a database outage.
+        var builder = BrokerHost.Builder("sharedkernel_never_created", BrokerHost.SenderQueue);
+        builder.Configuration["ActiviySetting:ActivityIntervalMinutes"] = "1";
+        builder.Configuration["BrokerSetting:SendRetryIntervalMinutes"] = "1";
+        builder.Services.AddHostedService<BrokerPlayActivityService>();
+        builder.Services.AddHostedService<BrokerSenderService>();
+        using var host = builder.Build();
+        await host.StartAsync();
+
+        await Task.Delay(TimeSpan.FromSeconds(70));
+
+        var services = host.Services.GetServices<IHostedService>().OfType<BackgroundService>().ToList();
+        Assert.Equal(2, services.Count);
+        Assert.All(services, a => Assert.False(a.ExecuteTask.IsCompleted));
+        await host.StopAsync();
     }
 }

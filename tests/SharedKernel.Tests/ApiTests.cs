@@ -8,6 +8,7 @@ using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
+using Microsoft.AspNetCore.Mvc.DataAnnotations;
 using Microsoft.AspNetCore.Mvc.ModelBinding;
 using Microsoft.AspNetCore.Mvc.ModelBinding.Validation;
 using Microsoft.AspNetCore.TestHost;
@@ -149,6 +150,16 @@ public class ApiTests(ApiHost host) : IClassFixture<ApiHost>
     }
 
     [Fact]
+    public async Task ProcessHelpersAreNoActionsOnTheBaseRoute()
+    {
+        foreach (var route in new[] { "api/v1/outputs", "api/v1/results" })
+        {
+            var request = new HttpRequestMessage(HttpMethod.Get, route) { Content = new StringContent("{\"echo\":1}", System.Text.Encoding.UTF8, "application/json") };
+            Assert.Equal(HttpStatusCode.NotFound, (await _client.SendAsync(request)).StatusCode);
+        }
+    }
+
+    [Fact]
     public async Task InvalidModelIsAnswered400ByValidateModelState()
     {
         var response = await _client.PostAsync("api/v1/outputs/validate", new StringContent("{}", System.Text.Encoding.UTF8, "application/json"));
@@ -241,5 +252,12 @@ public class RequiredIfMultiTests
         Assert.Equal("Kind", attributes["data-val-requiredIfMulti-otherPropertyName"]);
         Assert.Equal("[\"movie\",\"serie\"]", attributes["data-val-requiredIfMulti-otherPropertyValue"]);
         Assert.True(attributes.ContainsKey("data-val-requiredIfMulti"));
+
+        // Another client validator on the same field has written data-val already.
+        var shared = new Dictionary<string, string>();
+        var sharedContext = new ClientModelValidationContext(context.ActionContext, context.ModelMetadata, provider, shared);
+        new RequiredAttributeAdapter(new RequiredAttribute(), null).AddValidation(sharedContext);
+        new RequiredIfMultiAttribute(nameof(Form.Kind), "movie").AddValidation(sharedContext);
+        Assert.Equal("Kind", shared["data-val-requiredIfMulti-otherPropertyName"]);
     }
 }

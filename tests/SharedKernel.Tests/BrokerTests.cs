@@ -2,6 +2,8 @@ using System.Collections.Concurrent;
 using System.Net;
 using Microsoft.EntityFrameworkCore;
 using Microsoft.Extensions.Hosting;
+using Microsoft.Extensions.Logging;
+using Microsoft.Extensions.Logging.Testing;
 using SharedKernel.Broker;
 using SharedKernel.Broker.Enums;
 using SharedKernel.Broker.Interfaces;
@@ -26,6 +28,27 @@ public class BusPingHandler : IHandler
     }
 }
 
+public class BusFailure
+{
+}
+
+/// <summary>
+/// Fails after an await; it notes when it has run and when its scope disposes it.
+/// </summary>
+public class BusFailureHandler : IHandler, IDisposable
+{
+    public static readonly ConcurrentQueue<string> Steps = new();
+
+    public async Task ExecuteAsync(string message)
+    {
+        await Task.Delay(100);
+        Steps.Enqueue("handled");
+        throw new InvalidOperationException("bus failure handler failed");
+    }
+
+    public void Dispose() => Steps.Enqueue("disposed");
+}
+
 [Collection("Broker")]
 public class BrokerTests
 {
@@ -47,13 +70,19 @@ public class BrokerTests
         BrokerHost.DeleteQueues(BrokerHost.BusQueue);
         var builder = BrokerHost.Builder("sharedkernel_broker_bus", BrokerHost.SenderQueue);
         EventServices.Add<BusPing, BusPingHandler>(builder.Services);
+        EventServices.Add<BusFailure, BusFailureHandler>(builder.Services);
         builder.Services.AddHostedService<EventWorker>();
+        builder.Logging.AddFakeLogging();
         using var host = builder.Build();
         await host.StartAsync();
 
         Get<IMessageProducer>(host).Publish(new BusPing { Text = "ping-by-type" });
+        Get<IMessageProducer>(host).Publish(new BusFailure());
 
         await BrokerHost.WaitUntil(() => Task.FromResult(BusPingHandler.Messages.Any(a => a.Contains("ping-by-type"))));
+        await BrokerHost.WaitUntil(() => Task.FromResult(BusFailureHandler.Steps.Count == 2));
+        Assert.Equal(new[] { "handled", "disposed" }, BusFailureHandler.Steps);
+        Assert.Contains(host.Services.GetFakeLogCollector().GetSnapshot(), a => a.Level == LogLevel.Error && a.Message.Contains("bus failure handler failed"));
         await host.StopAsync();
     }
 
@@ -117,7 +146,7 @@ public class BrokerTests
     }
 
     [Fact]
-    public async Task RetryResendsOnlyEventsWithASingleLog()
+    public async Task RetryResendsOnlyEventsWhoseSingleLogIsSent()
     {
         BrokerHost.DeleteQueues(BrokerHost.ReceiverQueue);
         using var host = TestHost.Build(BrokerHost.Builder("sharedkernel_broker_retry", BrokerHost.SenderQueue));
@@ -127,14 +156,19 @@ public class BrokerTests
         var acknowledged = new IntegratedEvent { RoutingKey = "sk-tests-unconsumed-retry", Message = "{}" };
         acknowledged.IntegratedEventLogs.Add(new IntegratedEventLog { IntegratedEventLogType = IntegratedEventLogType.Sent });
         acknowledged.IntegratedEventLogs.Add(new IntegratedEventLog { IntegratedEventLogType = IntegratedEventLogType.AcknowledgeReceived });
-        context.AddRange(single, acknowledged);
+        var received = new IntegratedEvent { RoutingKey = "sk-tests-unconsumed-retry", Message = "{}" };
+        received.IntegratedEventLogs.Add(new IntegratedEventLog { IntegratedEventLogType = IntegratedEventLogType.Received });
+        context.AddRange(single, acknowledged, received);
         await context.SaveChangesAsync();
+        await Get<IEventManagerService>(host).AcknowledgeRecievedAsync("unknown-id");
 
         await Get<IEventManagerService>(host).RetryAsync();
 
         var events = await EventsAsync(host);
         Assert.Equal(new[] { IntegratedEventLogType.Sent, IntegratedEventLogType.Sent }, Logs(events.Single(a => a.Id == single.Id)));
         Assert.Equal(2, events.Single(a => a.Id == acknowledged.Id).IntegratedEventLogs.Count);
+        Assert.Equal(new[] { IntegratedEventLogType.Received }, Logs(events.Single(a => a.Id == received.Id)));
+        Assert.Equal(new[] { IntegratedEventLogType.AcknowledgeReceived }, Logs(events.Single(a => a.Id == "unknown-id")));
     }
 
     [Fact]

@@ -118,11 +118,12 @@ public class ContextHttpClientTests(LocalServer server) : IClassFixture<LocalSer
         Assert.Equal(ErrorMessages.SERVICE_UNAVAILABLE, (await client.Get(_base + "/status/500")).Message);
         Assert.Equal(ErrorMessages.NOT_FOUND, (await client.Get<Echo>(_base, "status/404")).Message);
         Assert.Equal("server says 400", (await client.Post(_base, "status/400", model)).Message);
-        Assert.Equal("server says 503", (await client.Post(_base + "/status/503", model)).Message);
+        Assert.Equal(ErrorMessages.SERVICE_UNAVAILABLE, (await client.Post(_base + "/status/503", model)).Message);
         Assert.Equal(ErrorMessages.SERVICE_UNAVAILABLE, (await client.Put(_base, "status/409", model)).Message);
-        Assert.Equal("server says 502", (await client.Delete(_base + "/status/502")).Message);
+        Assert.Equal(ErrorMessages.SERVICE_UNAVAILABLE, (await client.Delete(_base + "/status/502")).Message);
         Assert.Equal("server says 500", (await client.PostFile<Echo>(_base + "/status/500", new MultipartFormDataContent())).Message);
         Assert.Equal("Failed to download the image.", (await client.DownloadImage(_base + "/status/404", "/")).Message);
+        Assert.Equal(ErrorMessages.SERVICE_UNAVAILABLE, (await client.Download(_base + "/status/404", "/")).Message);
     }
 
     [Fact]

@@ -31,14 +31,15 @@ public class DataTests : IDisposable
     [Fact]
     public async Task SoftDeleteHidesRowFromListsAndFindById()
     {
-        var items = await SeedAsync(3);
+        var items = await SeedAsync(4);
         var repository = Get<IRepositoryBase<PlainItem, string>>();
         repository.Delete(items[0]);
+        repository.DeleteRange(new List<PlainItem> { items[3] });
         await Get<IUnitOfWork>().SaveAsync();
 
         Assert.Equal(2, (await repository.GetAllAsync()).Count);
         Assert.Equal(2, repository.Query().Count());
-        Assert.Equal(3, repository.Query(all: true).Count());
+        Assert.Equal(4, repository.Query(all: true).Count());
 
         var deleted = await repository.FindByIdAsync(items[0].Id);
         var unknown = await repository.FindByIdAsync(Guid.NewGuid().ToString());
@@ -47,6 +48,7 @@ public class DataTests : IDisposable
         Assert.False(unknown.Success);
         Assert.Equal(ErrorMessages.NOT_FOUND, unknown.Message);
         Assert.Equal("item2", (await repository.FindByIdAsync(items[1].Id)).Data.Name);
+        Assert.Equal("item3", repository.FindById(items[2].Id).Data.Name);
     }
 
     [Fact]

@@ -41,7 +41,6 @@ namespace SharedKernel.Broker.BackgroudServices
                 catch (Exception ex)
                 {
                     _logger.LogInformation("exception happended in broker sender service : " + ex.Message);
-                    throw;
                 }
             }
         }

@@ -133,11 +133,11 @@ public class EventManagerService : IEventManagerService
 
     public async Task RetryAsync()
     {
-        // This selects events that have exactly one log across the four lifecycle types.
-        // DuplicateReceived logs are not counted. A sent event with only its Sent log is resent.
-        // An event whose single log is Received, AcknowledgeSent or AcknowledgeReceived also
-        // matches and is published to its stored RoutingKey. After one retry the event has two
-        // Sent logs, so it is never selected again.
+        // This selects events that have exactly one log across the four lifecycle types, and
+        // that log is Sent. DuplicateReceived logs are not counted. A sent event with only its
+        // Sent log is resent; an event this service received, or an acknowledgement for an
+        // unknown id, is not. After one retry the event has two Sent logs, so it is never
+        // selected again.
         var integratedEventList = await _dbContext.Set<IntegratedEvent>()
             .Where(a => a.IntegratedEventLogs
                 .Where(a =>
@@ -145,7 +145,8 @@ public class EventManagerService : IEventManagerService
                 a.IntegratedEventLogType == IntegratedEventLogType.AcknowledgeReceived ||
                 a.IntegratedEventLogType == IntegratedEventLogType.Received ||
                 a.IntegratedEventLogType == IntegratedEventLogType.AcknowledgeSent)
-                .Count() == 1).ToListAsync();
+                .Count() == 1)
+            .Where(a => a.IntegratedEventLogs.Any(a => a.IntegratedEventLogType == IntegratedEventLogType.Sent)).ToListAsync();
                 
         
         if(!integratedEventList.Any())

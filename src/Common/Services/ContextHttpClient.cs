@@ -71,10 +71,16 @@ public class ContextHttpClient : IContextHttpClient
 
     public async Task<Result<string>> Download(string url, string baseAddress)
     {
-        // The status code is never checked here, so an error page from the server is saved to disk
-        // and returned as a successful path.
         var httpResponse =
             await _httpClientFactory.CreateClient().GetAsync(url);
+
+        // Any non-2xx status stops here, before a directory is created, so an error page is never
+        // saved.
+        if (!httpResponse.IsSuccessStatusCode)
+        {
+            return Result.Fail<string>("سرویس در دسترس نیست");
+        }
+
         var content = await httpResponse.Content.ReadAsStreamAsync();
         var path = Path.Combine("c:/", "images");
         var directoryGuid = Guid.NewGuid().ToString();
@@ -108,7 +114,7 @@ public class ContextHttpClient : IContextHttpClient
         var httpClient = _httpClientFactory.CreateClient();
         var response = await httpClient.GetAsync(imageUrl);
 
-        // Unlike Download, this method stops on any non-2xx status before creating a directory, so
+        // Like Download, this method stops on any non-2xx status before creating a directory, so
         // a failed request leaves nothing on disk.
         if (!response.IsSuccessStatusCode)
         {
@@ -234,9 +240,9 @@ public class ContextHttpClient : IContextHttpClient
             return Result.Fail<string>(responseContext);
         }
 
-        // Both branches return the raw body, so in every environment the server's error text
-        // reaches the caller. This is the one Post overload where no error is logged.
-        return Result.Fail<string>(responseContext);
+        // Outside Development the fixed text is returned. This is the one Post overload where no
+        // error is logged.
+        return Result.Fail<string>("سرویس در دسترس نیست");
     }
 
     public async Task<Result> Post<T>(string baseAddress, string insideAddress, T tmodel,
@@ -511,8 +517,7 @@ public class ContextHttpClient : IContextHttpClient
         }
 
         _logger.LogError(responseContext);
-        // Outside Development the raw server body is still returned, after it has been logged.
-        return Result.Fail<string>(responseContext);
+        return Result.Fail<string>("سرویس در دسترس نیست");
     }
 
     public async Task<Result> Delete<T>(string baseAddress, string insideAddress, T tmodel,

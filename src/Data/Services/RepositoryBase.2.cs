@@ -32,7 +32,7 @@ namespace SharedKernel.Data.Services
         public async Task<Result<TModel>> FindByIdAsync(TId id, CancellationToken cancellationToken = default)
         {
             var model = await _dbSet.Where(a => !a.Deleted)
-                .FirstOrDefaultAsync(a => a.Id as string == id as string, cancellationToken);
+                .FirstOrDefaultAsync(a => a.Id.Equals(id), cancellationToken);
             if (model == null)
                 return Result.Fail<TModel>("یافت نشد");
             return Result.Ok(model);
@@ -44,7 +44,7 @@ namespace SharedKernel.Data.Services
         /// </summary>
         public Result<TModel> FindById(TId id)
         {
-            var model = _dbSet.Where(a => !a.Deleted).FirstOrDefault(a => a.Id as string == id as string);
+            var model = _dbSet.Where(a => !a.Deleted).FirstOrDefault(a => a.Id.Equals(id));
             if (model == null)
                 return Result.Fail<TModel>("یافت نشد");
             return Result.Ok(model);

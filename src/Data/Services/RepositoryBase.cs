@@ -75,7 +75,8 @@ namespace SharedKernel.Data.Services
 
         public void DeleteRange(List<TModel> models)
         {
-            _dbSet.RemoveRange(models);
+            models.ForEach(model => model.Deleted = true);
+            _dbSet.UpdateRange(models);
         }
 
         public List<TModel> GetAll()

@@ -50,9 +50,7 @@ namespace SharedKernel.ActivityTracker.Broker.BackgroudServices
                 {
                     _logger.LogInformation("exception happended in activity acknowledge service : " + ex.Message);
 
-                    // Rethrowing ends ExecuteAsync, so one failed run stops all later ticks; the
-                    // host then applies its background-service exception behaviour.
-                    throw;
+                    // A failed run is only logged, so the next tick runs as usual.
                 }
             }
         }
