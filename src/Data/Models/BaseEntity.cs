@@ -21,16 +21,16 @@ namespace SharedKernel.Data.Models
     }
 
 
-    public class BaseEntity<Type> : BaseEntity
+    public class BaseEntity<TId> : BaseEntity
     {
         public BaseEntity()
         {
             // Each new instance gets a fresh GUID string, converted to the Id type, before any
             // caller assigns Id.
             var id = Guid.NewGuid().ToString();
-            Id = (Type)Convert.ChangeType(id, typeof(Type));
+            Id = (TId)Convert.ChangeType(id, typeof(TId));
         }
 
-        public Type Id { get; set; }
+        public TId Id { get; set; }
     }
 }
