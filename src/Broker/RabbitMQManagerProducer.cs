@@ -6,11 +6,11 @@ namespace SharedKernel.Broker
 {
     public class RabbitMQManagerProducer : IMessageManagerProducer
     {
-        private readonly BrokerSetting _eventBusSetting;
+        private readonly BrokerSetting _brokerSetting;
 
-        public RabbitMQManagerProducer(IOptions<BrokerSetting> eventBusSetting)
+        public RabbitMQManagerProducer(IOptions<BrokerSetting> brokerSetting)
         {
-            _eventBusSetting = eventBusSetting.Value;
+            _brokerSetting = brokerSetting.Value;
         }
 
         /// <summary>
@@ -19,7 +19,7 @@ namespace SharedKernel.Broker
         public void Publish<T>(T message)
         {
             // Uses BrokerSetting, not EventBusSetting, so messages go to the exchange named there.
-            EventManagerRabbitMQClient client = new EventManagerRabbitMQClient(_eventBusSetting);                
+            EventManagerRabbitMQClient client = new EventManagerRabbitMQClient(_brokerSetting);                
             try
             {
                 client.Send(message);
@@ -33,7 +33,7 @@ namespace SharedKernel.Broker
 
         public void Publish<T>(string routingKey, T message)
         {
-            EventManagerRabbitMQClient client = new EventManagerRabbitMQClient(_eventBusSetting);
+            EventManagerRabbitMQClient client = new EventManagerRabbitMQClient(_brokerSetting);
             try
             {
                 client.Send(routingKey, message);
@@ -46,7 +46,7 @@ namespace SharedKernel.Broker
 
         public void PublishString(string routingKey, string message)
         {
-            EventManagerRabbitMQClient client = new EventManagerRabbitMQClient(_eventBusSetting);
+            EventManagerRabbitMQClient client = new EventManagerRabbitMQClient(_brokerSetting);
             try
             {
                 client.SendString(routingKey, message);
