@@ -607,10 +607,10 @@ public class ContextHttpClient : IContextHttpClient
         var client = _httpClientFactory.CreateClient();
         var address = baseAddress + "/" + insideAddress;
 
-        // fileName actually holds the lowercased extension and is not used afterwards. fileFormat
-        // holds the real file name sent in the multipart part.
-        string fileName = filePath.Substring(1 + filePath.LastIndexOf(".", StringComparison.Ordinal)).ToLower();
-        var fileFormat = Path.GetFileName(filePath);
+        // The lowercased extension is not used afterwards. fileName is the name sent in the
+        // multipart part.
+        string extension = filePath.Substring(1 + filePath.LastIndexOf(".", StringComparison.Ordinal)).ToLower();
+        var fileName = Path.GetFileName(filePath);
         // The file stays open until the method returns, because the StreamContent reads from it
         // while PostAsync runs. The call throws if the file does not exist.
         await using var stream = File.OpenRead(filePath);
@@ -620,7 +620,7 @@ public class ContextHttpClient : IContextHttpClient
             {
                 new StreamContent(stream),
                 fileKey,
-                fileFormat ?? ""
+                fileName ?? ""
             }
         };
         // values must not be null here, since the loop has no null check; PostFileInBase64 guards
