@@ -211,11 +211,9 @@ public class ContextHttpClient : IContextHttpClient
             }
         }
 
-        var addr = address ?? "";
-
         var json = new StringContent(tmodel.Serilize(), Encoding.UTF8, "application/json");
 
-        var response = await client.PostAsync(addr, json);
+        var response = await client.PostAsync(address ?? "", json);
         var responseContext = await response.Content.ReadAsStringAsync();
 
         // Only 200 is success. 201 Created is treated as a failure, unlike the generic Post<T,
@@ -318,9 +316,7 @@ public class ContextHttpClient : IContextHttpClient
         // an error body is streamed like a normal one.
         var response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead);
 
-        var responseStream = await response.Content.ReadAsStreamAsync();
-
-        return responseStream;
+        return await response.Content.ReadAsStreamAsync();
     }
 
     public async Task<Stream> PostStreamSingleHeader<T>(string baseAddress, string insideAddress, T tmodel,
@@ -343,9 +339,7 @@ public class ContextHttpClient : IContextHttpClient
 
         var response = await client.SendAsync(request, HttpCompletionOption.ResponseHeadersRead);
 
-        var responseStream = await response.Content.ReadAsStreamAsync();
-
-        return responseStream;
+        return await response.Content.ReadAsStreamAsync();
     }
 
     public async Task<Result<TResponse>> Post<T, TResponse>(string baseAddress,
@@ -491,9 +485,7 @@ public class ContextHttpClient : IContextHttpClient
         var client = _httpClientFactory.CreateClient();
         // A null address becomes "", which resolves only if the client has a BaseAddress; a plain
         // factory client throws for it.
-        var addr = address ?? "";
-
-        var response = await client.DeleteAsync(addr);
+        var response = await client.DeleteAsync(address ?? "");
         var responseContext = await response.Content.ReadAsStringAsync();
 
         if (response.StatusCode == HttpStatusCode.OK)
