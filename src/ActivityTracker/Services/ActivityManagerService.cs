@@ -163,14 +163,12 @@ public class ActivityManagerService : IActivityManagerService
     /// </summary>
     public async Task<Activity> CheckActivityUser(string entityId, string userId, ActivityType activityType)
     {
-        var activity = await _dbContext.Set<Activity>()
+        return await _dbContext.Set<Activity>()
             .Where(a => a.ActivityType == activityType)
             .Where(a => a.EntityId == entityId)
             .Where(a => a.UserId == userId)
             .OrderByDescending(a => a.UpdatedOn)
             .FirstOrDefaultAsync();
-
-        return activity;    
     }
 
     public async Task<bool> ISLiked(string entityId, string userId )
@@ -200,24 +198,21 @@ public class ActivityManagerService : IActivityManagerService
     {
         // Gives one row per viewer and activity type with its count, computed in the database,
         // with soft-deleted rows excluded.
-        var userActivityList = await _dbContext.Set<Activity>().Where(x => x.EntityId == entityId && x.Deleted == false)
+        return await _dbContext.Set<Activity>().Where(x => x.EntityId == entityId && x.Deleted == false)
             .GroupBy(x => new { x.UserId, x.ActivityType }).Select(group => new UserActivityListDto
             {
                 UserId = group.Key.UserId,
                 ActivityType = group.Key.ActivityType,
                 ActivityCount = group.Count()
             }).ToListAsync();
-        return userActivityList;
         
     }
     
     public async Task<int> GetEntityLikeActivityCount(string entityId)
     {
         // Only non-deleted likes are counted, and this is the value returned after a like toggle.
-        var entityLikeActivityCount = await _dbContext.Set<Activity>()
+        return await _dbContext.Set<Activity>()
             .CountAsync(a => a.ActivityType == ActivityType.Like && a.EntityId == entityId && !a.Deleted);
-
-        return entityLikeActivityCount;
     }
     
     
@@ -404,7 +399,7 @@ public class ActivityManagerService : IActivityManagerService
         // Whole plays and the fractional remainder both come from Time / VideoLen. Example: Time
         // 45, VideoLen 30 gives 1.5, so Count 1 and Percent 50. A zero VideoLen yields infinity or
         // NaN in float rather than throwing, so the cast results are not meaningful there.
-        var countAndPercent = (float)activityTracker.Time / (float)activityTracker.VideoLen; 
+        var countAndPercent = (float)activityTracker.Time / activityTracker.VideoLen; 
         var count = (int)countAndPercent;
         var percent = (int)((countAndPercent - count) * 100); 
         
