@@ -33,11 +33,9 @@ public class RequiredIfMultiAttribute : ValidationAttribute, IClientModelValidat
         // check if this value is actually required
         if (otherValue == null) return ValidationResult.Success;
 
-        var intOtherPropertyValue = otherValue;
-
         // Equals compares boxed values, so an enum listed as an int never matches. List values of
         // the sibling's own type.
-        if (DependentPropertyValue.Where(a => Equals(a, intOtherPropertyValue)).Any())
+        if (DependentPropertyValue.Where(a => Equals(a, otherValue)).Any())
         {
             // An empty string counts as missing, but whitespace does not.
             if (value == null || (value as string) == string.Empty)
