@@ -59,7 +59,6 @@ namespace SharedKernel.Broker
             _connection = _factory.CreateConnection();
             _channel = _connection.CreateModel();
 
-            var EventInitilizer = EventServices.Events;
             string QueueName = GetQueueName();
             // Every event shares one durable queue and one exchange; only the bindings differ per
             // event. The queue is declared even with no events, so BasicConsume finds it.
@@ -67,7 +66,7 @@ namespace SharedKernel.Broker
 
             _channel.QueueDeclare(queue: QueueName, durable: true, exclusive: false, autoDelete: false, arguments: null);
 
-            foreach (var e in EventInitilizer)
+            foreach (var e in EventServices.Events)
             {
                 _channel.QueueBind(queue: QueueName, exchange: _eventBusSetting.Exchange, routingKey: e.GetRoutingKey());
             }
@@ -88,14 +87,12 @@ namespace SharedKernel.Broker
             _consumer = new DefaultBasicConsumer(_channel);
 
             var consumer = new EventingBasicConsumer(_channel);
-            List<EventInitilizer> EventInitilizers = EventServices.Events;
             consumer.Received += (model, eventArgs) =>
             {
-                var body = eventArgs.Body;
-                var message = Encoding.UTF8.GetString(body.ToArray());
+                var message = Encoding.UTF8.GetString(eventArgs.Body.ToArray());
                 // Messages with no matching routing key are dropped silently. With autoAck,
                 // nothing is redelivered.
-                var e = EventInitilizers.Where(a => a.GetRoutingKey() == eventArgs.RoutingKey).FirstOrDefault();
+                var e = EventServices.Events.Where(a => a.GetRoutingKey() == eventArgs.RoutingKey).FirstOrDefault();
                 if (e == null)
                 {
                     return;
