@@ -50,9 +50,8 @@ namespace SharedKernel.Broker
             // The routing key is the runtime type's exact-case Name. Consumers registered through
             // EventManagerServices bind lower-cased names, so the case differs from what this
             // overload sends.
-            Type t = tmodel.GetType();
             var message = JsonSerializer.SerializeToUtf8Bytes(tmodel);
-            _model.BasicPublish(exchange: _brokerSetting.Exchange, routingKey: t.Name,
+            _model.BasicPublish(exchange: _brokerSetting.Exchange, routingKey: tmodel.GetType().Name,
                 mandatory: false, basicProperties: null, body: message);
         }
 

@@ -43,9 +43,8 @@ namespace SharedKernel.Broker
         public void Send(object tmodel)
         {
             // Routes by the runtime type's exact-case name.
-            Type t = tmodel.GetType();
             var message = JsonSerializer.SerializeToUtf8Bytes(tmodel);
-            _model.BasicPublish(exchange: _eventBusSetting.Exchange, routingKey: t.Name,
+            _model.BasicPublish(exchange: _eventBusSetting.Exchange, routingKey: tmodel.GetType().Name,
                 mandatory: false, basicProperties: null, body: message);            
         }
 
